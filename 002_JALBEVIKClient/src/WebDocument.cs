@@ -64,6 +64,7 @@ namespace JALBEVIKClient
         public WebDocument(IntPtr nativeView)
         {
             InitializeComponent();
+            this.browserPanel.Controls.Add(webControl = new WebControl { ViewType = WebViewType.Window, Dock = DockStyle.Fill });
             InitialiseWebBrowser();
             webControl.NativeView = nativeView;
         }
