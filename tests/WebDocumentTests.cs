@@ -120,9 +120,10 @@ public class WebDocumentTests : IDisposable
     [Fact]
     public void NewViewOpensInItsOwnWindow()
     {
-        Load(new WebDocument(Page("Opener")));
+        var opener = new WebDocument(Page("Opener"));
+        Load(opener);
         var view = new IntPtr(42);
-        Raise(Application.OpenForms.Cast<Form>().Last().Controls.OfType<WebDocument>().Single().Browser, "ShowCreatedWebView", new ShowCreatedWebViewEventArgs(view));
+        Raise(opener.Browser, "ShowCreatedWebView", new ShowCreatedWebViewEventArgs(view));
         Assert.Equal(view, Application.OpenForms.Cast<Form>().Last().Controls.OfType<WebDocument>().Single().Browser.NativeView);
     }
 }
