@@ -151,10 +151,10 @@ namespace JALBEVIKClient
             // A session already open for this path is reused, so windows with the same profile
             // share one session; the preferences below apply only when the session is first
             // created.
-            WebSession temp = WebCore.Sessions[_profilePath];
-            if (temp == null)
+            WebSession _currentSession = WebCore.Sessions[_profilePath];
+            if (_currentSession == null)
             {
-                temp = WebCore.CreateWebSession(_profilePath, new WebPreferences()
+                _currentSession = WebCore.CreateWebSession(_profilePath, new WebPreferences()
                 {
                     CustomCSS = JALBEVIK_CUSTOM_CSS,
                     DefaultEncoding = "utf-8",
@@ -163,7 +163,6 @@ namespace JALBEVIKClient
                     EnableGPUAcceleration = true
                 });
             }
-            WebSession _currentSession = temp;
 
             return _currentSession;
         }
@@ -311,9 +310,7 @@ namespace JALBEVIKClient
                 _stringChars[i] = _characters[_random.Next(_characters.Length)];
             }
 
-            var _finalString = new String(_stringChars);
-
-            return _finalString;
+            return new String(_stringChars);
         }
 
         private String JsGetImgBase64String(String getElementQuery, Boolean leaveOnlyBase64Data = true)
